@@ -11,21 +11,22 @@ namespace Calvalor.Scripting.SDKCore
     using Calvalor.Scripting.SDKCore.Enums;
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class SDKClassAttribute(SDKInitializationType initializationType, string customClassName,
-        SDKAvailability availability) : Attribute
+    public class SDKClassAttribute : Attribute
     {
-        public SDKInitializationType InitializationType { get; } = initializationType;
-        public string CustomClassName { get; } = customClassName;
-        public SDKAvailability Availability { get; } = availability;
+        public SDKClassAttribute(SDKInitializationType initializationType, string customClassName,
+            SDKAvailability availability) => CustomClassName = customClassName;
+
+        public string CustomClassName { get; }
     }
 
     [AttributeUsage(AttributeTargets.All)]
     public class SDKIgnoreAttribute : Attribute;
 
     [AttributeUsage(AttributeTargets.Parameter)]
-    public class SDKParamAttribute(Type type) : Attribute
+    public class SDKParamAttribute : Attribute
     {
-        public Type Type { get; } = type;
+        public SDKParamAttribute(Type type) { }
+
         public bool IsParam { get; set; }
     }
 }
