@@ -34,10 +34,10 @@ public class SDKFactory : ISDKFactory, IModuleSDKFactory
         IModuleSDKFactory.AddMappedObject(map, new ScriptLogger(logger));
 
         // Append script class type maps as requested.
-        AppendModulaHostTypeMap(map);
+        AppendModuleHostTypeMap(map);
     }
 
-    private static IDictionary<string, object> AppendModulaHostTypeMap(IDictionary<string, object>? map = null)
+    private static IDictionary<string, object> AppendModuleHostTypeMap(IDictionary<string, object>? map = null)
     {
         // Only a null argument gets a new map; a passed map is mutated and returned itself.
         map ??= new Dictionary<string, object>();
