@@ -451,7 +451,7 @@ public class ScriptLogger
         {
             // With no .NET exception available, the JS message and stack are appended to the
             // template text, so any braces in them are parsed as placeholders too.
-            action(null, messageTemplate + $"{Environment.NewLine}{message}{stack}", values?.ToArray());
+            action(null, messageTemplate + $"{Environment.NewLine}{message}{stack}", values);
         }
         // No match, just profide the messageTemplate as is
         else
